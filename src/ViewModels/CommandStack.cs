@@ -9,6 +9,52 @@ namespace DoodleBoard.ViewModels
     ////////////////////////////////////////////////////////
     // CommandStack
 
+    /// <summary>
+    /// Undo/Redo stack. A new item clears what could be redone.
+    /// </summary>
+    class CommandStack
+    {
+        /// <summary>
+        /// Folds newitem into the top item when that item merges it, else pushes it.
+        /// </summary>
+        public void Enqueue(CommandItem newitem)
+        {
+            if (_undoStack.Count == 0 || !_undoStack.Peek().Merge(newitem))
+            {
+                _undoStack.Push(newitem);
+            }
+
+            _redoStack.Clear();
+        }
+
+        public void Undo()
+        {
+            if (_undoStack.Count == 0)
+            {
+                return;
+            }
+
+            CommandItem item = _undoStack.Pop();
+            item.Undo();
+            _redoStack.Push(item);
+        }
+
+        public void Redo()
+        {
+            if (_redoStack.Count == 0)
+            {
+                return;
+            }
+
+            CommandItem item = _redoStack.Pop();
+            item.Redo();
+            _undoStack.Push(item);
+        }
+
+        Stack<CommandItem> _undoStack = new Stack<CommandItem>();
+        Stack<CommandItem> _redoStack = new Stack<CommandItem>();
+    }
+
     abstract class CommandItem
     {
         protected CommandStack _commandStack;
