@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace DoodleBoard
+{
+    /// <summary>
+    /// アプリケーションクラス
+    /// </summary>
+    public partial class App : Application
+    {
+    }
+}
