@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -42,6 +43,50 @@ namespace DoodleBoard
                 {
                     button.Content = languageMgr.GetString((string)button.Tag);
                 }
+            }
+
+            // 引数に保存済みの "*_Strokes.tdl" があれば再編集する
+            string[] aryArgs = Environment.GetCommandLineArgs();
+            if (aryArgs.Length == 2)
+            {
+                this._editModel.LoadStrokesFromFile(aryArgs[1]);
+            }
+            this.deleteButton.IsEnabled = this._editModel.CanDeleteSourceFile();
+        }
+
+        //--------------------------
+        // ボタン処理定義
+        //--------------------------
+        private void Save_Click(object sender, RoutedEventArgs e)
+        {
+            this._editModel.Save();
+        }
+
+        private void Copy_Click(object sender, RoutedEventArgs e)
+        {
+            this._editModel.CopyToClipboard();
+        }
+
+        private void Print_Click(object sender, RoutedEventArgs e)
+        {
+            this._editModel.Print();
+        }
+
+        private void Discard_Click(object sender, RoutedEventArgs e)
+        {
+            this._editModel.Discard();
+        }
+
+        /// <summary>
+        /// 確認後にノートを削除してウィンドウを閉じる
+        /// </summary>
+        private void Delete_Click(object sender, RoutedEventArgs e)
+        {
+            CLanguageMgr languageMgr = new CLanguageMgr();
+            if (MessageBox.Show(languageMgr.GetString("DeleteConfirm"), languageMgr.GetString("Title"), MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+            {
+                this._editModel.DeleteSourceFile();
+                this.Close();
             }
         }
 

@@ -195,6 +195,8 @@ namespace DoodleBoard.Models
         /// </summary>
         public void Discard()
         {
+            // Only the canvas is cleared; the files of a saved note stay.
+            this._canvas.Strokes.Clear();
         }
 
         /// <summary>
@@ -378,8 +380,7 @@ namespace DoodleBoard.Models
         private DrawingVisual GenerateStrokeVisual(Rect rcBounds)
         {
             // Scales the canvas strokes by 1080/1280 = 0.84375 across and 684/1024 ≈ 0.668 down,
-            // about the canvas centre. The transform is not reversed, so each call shrinks the
-            // live strokes again.
+            // about the canvas centre, and back again after rendering.
             Matrix m = new Matrix();
             double rateX = (double)1080 / (double)1280;
             double rateY = (double)684 / (double)1024;
@@ -389,6 +390,10 @@ namespace DoodleBoard.Models
             RenderTargetBitmap inkCanvasRtb = new RenderTargetBitmap((int)this._canvas.Width, (int)this._canvas.Height, 96, 96, PixelFormats.Default);
             // Renders the live control, so the canvas Width and Height must be set.
             inkCanvasRtb.Render(this._canvas);
+
+            Matrix m1 = Matrix.Identity;
+            m1.ScaleAt(1 / rateX, 1 / rateY, this._canvas.Width / 2, this._canvas.Height / 2);
+            this._canvas.Strokes.Transform(m1, false);
 
             return ConvertToScreenVisual(inkCanvasRtb, rcBounds);
         }
@@ -434,6 +439,11 @@ namespace DoodleBoard.Models
         /// </summary>
         public void Print()
         {
+            System.Windows.Controls.PrintDialog dialog = new System.Windows.Controls.PrintDialog();
+            if (dialog.ShowDialog() == true)
+            {
+                dialog.PrintVisual(this._canvas, "DoodleBoard");
+            }
         }
 
         /// <summary>
@@ -467,9 +477,9 @@ namespace DoodleBoard.Models
 
                 foreach (Stroke stroke in strokes)
                 {
-                    // Inserting at index 0 reverses the stroke order relative to the file, which
-                    // changes which overlapping stroke is drawn on top.
-                    _canvas.Strokes.Insert(0, stroke);
+                    // Appending keeps the file's order, so overlapping strokes keep which one is on
+                    // top.
+                    _canvas.Strokes.Add(stroke);
                 }
             }
         }
