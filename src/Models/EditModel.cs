@@ -463,8 +463,9 @@ namespace DoodleBoard.Models
         public void LoadStrokesFromFile(string strStrokeFile)
         {
             // The canvas is cleared even when the file is missing. In that case the source flag
-            // and path keep their earlier values.
+            // is cleared too, so Save makes a new note.
             _canvas.Strokes.Clear();
+            _bHasSourceFile = false;
             if (System.IO.File.Exists(strStrokeFile))
             {
                 // From here on Save overwrites this file and DeleteSourceFile may remove it.

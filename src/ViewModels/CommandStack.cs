@@ -162,8 +162,9 @@ namespace DoodleBoard.ViewModels
                 return false;
             }
 
-            // Only the end rectangle is taken; _Amount keeps this item's value.
+            // Takes the end rectangle and adds the step's angle.
             _newrect = newOperation._newrect;
+            _Amount += newOperation._Amount;
 
             return true;
         }
@@ -238,6 +239,7 @@ namespace DoodleBoard.ViewModels
             }
 
             _newrect = newOperation._newrect;
+            _Amount *= newOperation._Amount;
 
             return true;
         }
