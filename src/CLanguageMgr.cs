@@ -36,8 +36,7 @@ namespace DoodleBoard
                 xmlDoc.Load(strPath);
 
                 // ファイル読み込み後に言語判定を行う。
-                string strCulture = "";
-                strCulture = Thread.CurrentThread.CurrentCulture.Name;
+                string strCulture = Thread.CurrentThread.CurrentCulture.Name;
 
                 // Only zh-CN gets its own section; every other culture uses "en".
                 if (strCulture != "zh-CN")

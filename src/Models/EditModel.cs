@@ -109,10 +109,10 @@ namespace DoodleBoard.Models
                             // entries are dropped and the whole save folder is deleted.
                             foreach (XmlNode node in nodePostits.ChildNodes)
                             {
-                                string value = node.ChildNodes[0].InnerText.ToString();
-                                value = node.ChildNodes[1].InnerText.ToString();
-                                value = node.ChildNodes[2].InnerText.ToString();
-                                value = node.ChildNodes[3].InnerText.ToString();
+                                string value = node.ChildNodes[0].InnerText;
+                                value = node.ChildNodes[1].InnerText;
+                                value = node.ChildNodes[2].InnerText;
+                                value = node.ChildNodes[3].InnerText;
                             }
                         }
                         catch
@@ -134,13 +134,13 @@ namespace DoodleBoard.Models
                         // New entries are always appended, so the first child is the oldest. Its
                         // FirstChild is the picture path and its LastChild is the stroke path.
                         XmlNode node = nodePostits.ChildNodes[0];
-                        if (System.IO.File.Exists(node.FirstChild.InnerText.ToString()))
+                        if (System.IO.File.Exists(node.FirstChild.InnerText))
                         {
-                            System.IO.File.Delete(node.FirstChild.InnerText.ToString());
+                            System.IO.File.Delete(node.FirstChild.InnerText);
                         }
-                        if (System.IO.File.Exists(node.LastChild.InnerText.ToString()))
+                        if (System.IO.File.Exists(node.LastChild.InnerText))
                         {
-                            System.IO.File.Delete(node.LastChild.InnerText.ToString());
+                            System.IO.File.Delete(node.LastChild.InnerText);
                         }
 
                         nodePostits.RemoveChild(node);
@@ -355,7 +355,6 @@ namespace DoodleBoard.Models
         /// <returns></returns>
         private DrawingVisual GenerateBackgroundVisual(Rect rcBounds)
         {
-            BitmapSource bitmap;
             BitmapImage myBitmapImage = new BitmapImage();
 
             myBitmapImage.BeginInit();
@@ -365,11 +364,9 @@ namespace DoodleBoard.Models
             myBitmapImage.UriSource = new System.Uri(strImageUri, System.UriKind.RelativeOrAbsolute);
             myBitmapImage.EndInit();
 
-            bitmap = myBitmapImage;
-
             // The picture is drawn at its pixel size times these rates. A 1280×1024 image
             // therefore exactly fills rcBounds, e.g. 1080/1280 = 0.84375.
-            return ConvertToScreenVisual(bitmap, rcBounds, rcBounds.Width / 1280, rcBounds.Height / 1024);
+            return ConvertToScreenVisual(myBitmapImage, rcBounds, rcBounds.Width / 1280, rcBounds.Height / 1024);
         }
 
         /// <summary>
@@ -382,8 +379,8 @@ namespace DoodleBoard.Models
             // Scales the canvas strokes by 1080/1280 = 0.84375 across and 684/1024 ≈ 0.668 down,
             // about the canvas centre, and back again after rendering.
             Matrix m = new Matrix();
-            double rateX = (double)1080 / (double)1280;
-            double rateY = (double)684 / (double)1024;
+            double rateX = 1080.0 / 1280;
+            double rateY = 684.0 / 1024;
             m.ScaleAt(rateX, rateY, this._canvas.Width / 2, this._canvas.Height / 2);
             this._canvas.Strokes.Transform(m, false);
 
@@ -514,7 +511,7 @@ namespace DoodleBoard.Models
             foreach (XmlNode node in list)
             {
                 // Matches on the last child, the stroke path, by exact string comparison.
-                if (node.LastChild.InnerText.ToString() == _strStrokesSourceFile)
+                if (node.LastChild.InnerText == _strStrokesSourceFile)
                 {
                     // Clears the entry's children before detaching it from the root.
                     node.RemoveAll();
