@@ -250,7 +250,7 @@ namespace DoodleBoard.Models
             {
                 DrawingVisual dv = new DrawingVisual();
                 DrawingContext dc = dv.RenderOpen();
-                dc.DrawRectangle(new SolidColorBrush(Color.FromRgb(255, 255, 255)), null, new Rect(rcBounds.Size));
+                dc.DrawRectangle(new SolidColorBrush(Colors.White), null, new Rect(rcBounds.Size));
                 dc.Close();
                 rtb.Render(dv);
             }
@@ -298,7 +298,7 @@ namespace DoodleBoard.Models
 
             DrawingVisual dv = new DrawingVisual();
             DrawingContext dc = dv.RenderOpen();
-            dc.DrawRectangle(new SolidColorBrush(Color.FromRgb(255, 255, 255)), null, new Rect(rcBounds.Size));
+            dc.DrawRectangle(new SolidColorBrush(Colors.White), null, new Rect(rcBounds.Size));
             dc.Close();
             rtb.Render(dv);
 
