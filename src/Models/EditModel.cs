@@ -93,8 +93,8 @@ namespace DoodleBoard.Models
                     // attached only just before saving.
                     if (!System.IO.File.Exists(strPostitFile))
                     {
-                        XmlNode xndc = doc.CreateNode(XmlNodeType.XmlDeclaration, null, null);
-                        doc.AppendChild(xndc);
+                        XmlNode nodeDeclaration = doc.CreateNode(XmlNodeType.XmlDeclaration, null, null);
+                        doc.AppendChild(nodeDeclaration);
                         nodePostits = doc.CreateElement("postits");
                     }
                     else
@@ -149,19 +149,19 @@ namespace DoodleBoard.Models
                     // Keep this child order. Eviction and DeleteSourceFile read the picture from
                     // the first child and the stroke file from the last.
                     XmlNode nodePostit = doc.CreateElement("postit");
-                    XmlElement xel1 = doc.CreateElement("ImageUrl");
-                    xel1.InnerText = strImageFile;
-                    nodePostit.AppendChild(xel1);
-                    XmlElement xel2 = doc.CreateElement("Width");
+                    XmlElement xelImageUrl = doc.CreateElement("ImageUrl");
+                    xelImageUrl.InnerText = strImageFile;
+                    nodePostit.AppendChild(xelImageUrl);
+                    XmlElement xelWidth = doc.CreateElement("Width");
                     // Records the primary screen size in device-independent units at save time.
-                    xel2.InnerText = SystemParameters.PrimaryScreenWidth.ToString();
-                    nodePostit.AppendChild(xel2);
-                    XmlElement xel3 = doc.CreateElement("Height");
-                    xel3.InnerText = SystemParameters.PrimaryScreenHeight.ToString();
-                    nodePostit.AppendChild(xel3);
-                    XmlElement xel4 = doc.CreateElement("StrokesUrl");
-                    xel4.InnerText = strStrokeFile;
-                    nodePostit.AppendChild(xel4);
+                    xelWidth.InnerText = SystemParameters.PrimaryScreenWidth.ToString();
+                    nodePostit.AppendChild(xelWidth);
+                    XmlElement xelHeight = doc.CreateElement("Height");
+                    xelHeight.InnerText = SystemParameters.PrimaryScreenHeight.ToString();
+                    nodePostit.AppendChild(xelHeight);
+                    XmlElement xelStrokesUrl = doc.CreateElement("StrokesUrl");
+                    xelStrokesUrl.InnerText = strStrokeFile;
+                    nodePostit.AppendChild(xelStrokesUrl);
 
                     nodePostits.AppendChild(nodePostit);
 
@@ -227,7 +227,8 @@ namespace DoodleBoard.Models
         /// <summary>
         /// ストローク抽出
         /// </summary>
-        /// <param name="canvas"></param>
+        /// <param name="isTransparent"></param>
+        /// <param name="bSaveOnlyScope"></param>
         /// <returns></returns>
         private RenderTargetBitmap GenerateStrokesBitmap(bool isTransparent, bool bSaveOnlyScope)
         {
